@@ -1,0 +1,165 @@
+using WinJalridorLib;
+using System;
+using System.Windows.Forms;
+namespace ActualizacoesClientFENLARIA
+{
+	// Windows Form
+	partial class formSuporte : System.Windows.Forms.Form
+	{
+
+		#region "Windows Form Designer generated code "
+
+		//Form overrides dispose to clean up the component list.
+        protected override void Dispose(bool disposing)
+		{
+            if (disposing)
+            {
+                if (components != null)
+                {
+                    components.Dispose();
+                }
+            }
+            base.Dispose(disposing);
+		}
+
+        #endregion
+
+		//NOTE: The following procedure is required by the Windows Form Designer
+		//It can be modified using the Windows Form Designer.  
+		//Do not modify it using the code editor.
+
+
+		//Required by the Windows Form Designer
+        private System.ComponentModel.IContainer components;
+		private WinJalridorLib.WinGrid gridSuporte;
+		private WinJalridorLib.WinGrid gridActualizacoes;
+		private System.Windows.Forms.Button butCancelar;
+		private System.Windows.Forms.Label label1;
+		private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.Button butEliminaractualizacoes;
+        private System.Windows.Forms.Button butRefreshVersaoInstalada;
+        private System.Windows.Forms.Button button1;
+
+        private void InitializeComponent()
+		{
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(formSuporte));
+            this.butCancelar = new System.Windows.Forms.Button();
+            this.label1 = new System.Windows.Forms.Label();
+            this.label2 = new System.Windows.Forms.Label();
+            this.butEliminaractualizacoes = new System.Windows.Forms.Button();
+            this.butRefreshVersaoInstalada = new System.Windows.Forms.Button();
+            this.button1 = new System.Windows.Forms.Button();
+            this.gridActualizacoes = new WinJalridorLib.WinGrid();
+            this.gridSuporte = new WinJalridorLib.WinGrid();
+            this.SuspendLayout();
+            this.gridActualizacoes.BarraProgresso = null;
+            this.gridActualizacoes.ConnectionString = "";
+            this.gridActualizacoes.ImagensNoTamanhoMinimo = true;
+            this.gridActualizacoes.Location = new System.Drawing.Point(206, 26);
+            this.gridActualizacoes.MostraMenuContextoImage = true;
+            this.gridActualizacoes.MultiSelect = false;
+            this.gridActualizacoes.Name = "gridActualizacoes";
+            this.gridActualizacoes.Size = new System.Drawing.Size(189, 274);
+            this.gridActualizacoes.SQLGroupBy = "";
+            this.gridActualizacoes.SQLOrderBy = "";
+            this.gridActualizacoes.TabelaNumRegisto = null;
+            this.gridActualizacoes.TabIndex = 1;
+            this.gridActualizacoes.TipoSQL = "SQL";
+            this.gridSuporte.BarraProgresso = null;
+            this.gridSuporte.ConnectionString = "";
+            this.gridSuporte.ImagensNoTamanhoMinimo = true;
+            this.gridSuporte.Location = new System.Drawing.Point(8, 26);
+            this.gridSuporte.MostraMenuContextoImage = true;
+            this.gridSuporte.MultiSelect = false;
+            this.gridSuporte.Name = "gridSuporte";
+            this.gridSuporte.Size = new System.Drawing.Size(189, 274);
+            this.gridSuporte.SQLGroupBy = "";
+            this.gridSuporte.SQLOrderBy = "";
+            this.gridSuporte.TabelaNumRegisto = null;
+            this.gridSuporte.TabIndex = 0;
+            this.gridSuporte.TipoSQL = "SQL";
+            this.butCancelar.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.butCancelar.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            this.butCancelar.Image = ((System.Drawing.Image)(resources.GetObject("butCancelar.Image")));
+            this.butCancelar.ImageAlign = System.Drawing.ContentAlignment.MiddleRight;
+            this.butCancelar.Location = new System.Drawing.Point(206, 335);
+            this.butCancelar.Name = "butCancelar";
+            this.butCancelar.Size = new System.Drawing.Size(189, 23);
+            this.butCancelar.TabIndex = 19;
+            this.butCancelar.Text = "&Fechar";
+            this.butCancelar.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.butCancelar.UseVisualStyleBackColor = true;
+            this.butCancelar.Click += new System.EventHandler(this.butCancelar_Click);
+            this.label1.AutoSize = true;
+            this.label1.Location = new System.Drawing.Point(5, 9);
+            this.label1.Name = "label1";
+            this.label1.Size = new System.Drawing.Size(116, 13);
+            this.label1.TabIndex = 20;
+            this.label1.Text = "Instalações de Suporte";
+            this.label2.AutoSize = true;
+            this.label2.Location = new System.Drawing.Point(203, 9);
+            this.label2.Name = "label2";
+            this.label2.Size = new System.Drawing.Size(195, 13);
+            this.label2.TabIndex = 21;
+            this.label2.Text = "Instalações do Cliente de Actualizações";
+            this.butEliminaractualizacoes.BackColor = System.Drawing.SystemColors.Control;
+            this.butEliminaractualizacoes.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            this.butEliminaractualizacoes.Image = ((System.Drawing.Image)(resources.GetObject("butEliminaractualizacoes.Image")));
+            this.butEliminaractualizacoes.ImageAlign = System.Drawing.ContentAlignment.MiddleRight;
+            this.butEliminaractualizacoes.Location = new System.Drawing.Point(206, 306);
+            this.butEliminaractualizacoes.Name = "butEliminaractualizacoes";
+            this.butEliminaractualizacoes.Size = new System.Drawing.Size(189, 23);
+            this.butEliminaractualizacoes.TabIndex = 23;
+            this.butEliminaractualizacoes.Text = "Eliminar o registo seleccionado";
+            this.butEliminaractualizacoes.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.butEliminaractualizacoes.UseVisualStyleBackColor = false;
+            this.butEliminaractualizacoes.Click += new System.EventHandler(this.butEliminaractualizacoes_Click);
+            this.butRefreshVersaoInstalada.BackColor = System.Drawing.SystemColors.Control;
+            this.butRefreshVersaoInstalada.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            this.butRefreshVersaoInstalada.Image = ((System.Drawing.Image)(resources.GetObject("butRefreshVersaoInstalada.Image")));
+            this.butRefreshVersaoInstalada.ImageAlign = System.Drawing.ContentAlignment.MiddleRight;
+            this.butRefreshVersaoInstalada.Location = new System.Drawing.Point(8, 336);
+            this.butRefreshVersaoInstalada.Name = "butRefreshVersaoInstalada";
+            this.butRefreshVersaoInstalada.Size = new System.Drawing.Size(189, 22);
+            this.butRefreshVersaoInstalada.TabIndex = 22;
+            this.butRefreshVersaoInstalada.Text = "Actualizar a lista";
+            this.butRefreshVersaoInstalada.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.butRefreshVersaoInstalada.UseVisualStyleBackColor = false;
+            this.butRefreshVersaoInstalada.Click += new System.EventHandler(this.butRefreshVersaoInstalada_Click);
+            this.button1.BackColor = System.Drawing.SystemColors.Control;
+            this.button1.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            this.button1.Image = ((System.Drawing.Image)(resources.GetObject("button1.Image")));
+            this.button1.ImageAlign = System.Drawing.ContentAlignment.MiddleRight;
+            this.button1.Location = new System.Drawing.Point(8, 306);
+            this.button1.Name = "button1";
+            this.button1.Size = new System.Drawing.Size(189, 23);
+            this.button1.TabIndex = 24;
+            this.button1.Text = "Eliminar o registo seleccionado";
+            this.button1.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.button1.UseVisualStyleBackColor = false;
+            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(403, 365);
+            this.ControlBox = false;
+            this.Controls.Add(this.button1);
+            this.Controls.Add(this.butEliminaractualizacoes);
+            this.Controls.Add(this.butRefreshVersaoInstalada);
+            this.Controls.Add(this.label2);
+            this.Controls.Add(this.label1);
+            this.Controls.Add(this.butCancelar);
+            this.Controls.Add(this.gridActualizacoes);
+            this.Controls.Add(this.gridSuporte);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.Name = "formSuporte";
+            this.ShowInTaskbar = false;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
+            this.Text = "Lista de instalações de suporte e actualizações";
+            this.Load += new System.EventHandler(this.formSuporte_Load);
+            this.ResumeLayout(false);
+            this.PerformLayout();
+		}
+	}
+}
