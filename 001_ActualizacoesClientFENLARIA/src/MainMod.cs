@@ -104,6 +104,8 @@ namespace ActualizacoesClientFENLARIA
             return string.Format(@"Data Source={0}\{1};", PathLocalFiles, DatabaseName);
         }
 
+        internal static string connLocal = get_connLocal();
+
         internal static void LoadConfigura()
         {
             try
@@ -119,6 +121,7 @@ namespace ActualizacoesClientFENLARIA
                 {
                     // A NULL column throws here. The catch then skips the rest, keeping values
                     // already assigned and defaults for the others.
+                    port = Convert.ToInt32(dr["port"]);
                     portlocal = Convert.ToInt32(dr["portlocal"]);
                     ipaddress = dr["ipaddress"].ToString().Trim();
                     uid = dr["utilizador"].ToString().Trim();
@@ -134,7 +137,7 @@ namespace ActualizacoesClientFENLARIA
                     // drint gives 0 for NULL, text or values beyond int range, so logging is on
                     // only when the column is exactly 1.
                     activalog = (drint(dr["activalog"]) == 1);
-                    pathlog = dr["pathlog"].ToString();
+                    pathlog = dr["pathlog"].ToString().Trim();
 
                     lingua = dr["language"].ToString();
                     if (lingua.Trim() == "") lingua = "PT";
@@ -165,14 +168,14 @@ namespace ActualizacoesClientFENLARIA
             { }
 
 
-            // Passing true drops any existing database, so every saved setting and Suporte record
-            // is lost.
-            WinJalridorLib.SQLCE.CreateDatabase(PathLocalFiles + "\\" + DatabaseName, true);  // drop_data_if_exists
+            // The database and its tables are created only when missing, and AddField adds only the
+            // fields a table lacks, so every saved setting and Suporte record is kept.
+            WinJalridorLib.SQLCE.CreateDatabase(PathLocalFiles + "\\" + DatabaseName, false);  // drop_data_if_exists
 
             SQLCE mysql = new SQLCE();
             mysql.OpenConnection(get_connLocal());
 
-            mysql.CreateTable("Configura", true);  //drop_if_exist
+            mysql.CreateTable("Configura", false);  //drop_if_exist
             mysql.AddField("Configura", "Port", "bigint null", true);
             mysql.AddField("Configura", "PortLocal", "bigint null", true);
             mysql.AddField("Configura", "Timeout", "bigint null", true);
@@ -187,7 +190,7 @@ namespace ActualizacoesClientFENLARIA
             mysql.AddField("Configura", "ActivaLog", "bigint null", true);
             mysql.AddField("Configura", "Language", "nchar(2) null", true);
 
-            mysql.CreateTable("Suporte", true);  //drop_if_exist
+            mysql.CreateTable("Suporte", false);  //drop_if_exist
             mysql.AddField("Suporte", "MachineName", "nchar(256) null", true);
             mysql.AddField("Suporte", "FileName", "nchar(256) null", true);
             mysql.AddField("Suporte", "Data", "nchar(10) null", true);

@@ -22,6 +22,7 @@ namespace ActualizacoesClientFENLARIA
             if (!mtx.WaitOne(0, false))
             {
                 Application.Exit();
+                return;
             }
             #endif
             #endregion
@@ -39,6 +40,7 @@ namespace ActualizacoesClientFENLARIA
             if (!lib.Runsonline)
             {
                 Application.Exit();
+                return;
             }
 #endif
             #endregion

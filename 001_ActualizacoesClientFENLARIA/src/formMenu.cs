@@ -10,6 +10,7 @@ using System.IO;
 using System.Threading;
 using System.Xml.Serialization;
 using WinJalridorLib;
+using Client;
 
 namespace ActualizacoesClientFENLARIA
 {
@@ -241,7 +242,7 @@ namespace ActualizacoesClientFENLARIA
                    
                     pp = new Process();
                     pp.StartInfo.WorkingDirectory = appdir;
-                    pp.StartInfo.FileName = filename;
+                    pp.StartInfo.FileName = Path.Combine(appdir, filename);
                     pp.StartInfo.Arguments = cmdline;
                     pp.StartInfo.UseShellExecute = true;
                     MainMod.WriteLog(string.Format("starting exe {0} ", filename), "", false);
@@ -384,7 +385,7 @@ namespace ActualizacoesClientFENLARIA
 
                         pp = new Process();
                         pp.StartInfo.WorkingDirectory = pasta;
-                        pp.StartInfo.FileName = destino;
+                        pp.StartInfo.FileName = Path.Combine(pasta, destino);
                         pp.StartInfo.Arguments = cmdline;
                         pp.StartInfo.UseShellExecute = true;
                         MainMod.WriteLog(string.Format("starting  {0} ", destino), "", false);

@@ -20,6 +20,10 @@ namespace Client
         public long size;
         //Data da última modificação do ficheiro
         public DateTime data;
+        //1 se o wsuporte.exe do servidor for mais recente do que a última instalação registada na máquina, senão 0
+        public int suporte;
+        //1 se o wactualizacoes.exe do servidor for mais recente do que a última instalação registada na máquina, senão 0
+        public int wactualizacoes;
     }
 
 }
