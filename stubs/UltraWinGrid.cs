@@ -154,6 +154,7 @@ namespace Infragistics.Win.UltraWinGrid
     {
         private readonly Dictionary<string, UltraGridColumn> columns = new Dictionary<string, UltraGridColumn>(StringComparer.OrdinalIgnoreCase);
         private DataRow activeRow;
+        private List<DataRow> selectedWhileDeleting;
 
         public event DoubleClickRowEventHandler DoubleClickRow;
         public event CellEventHandler ClickCellButton;
@@ -195,6 +196,8 @@ namespace Infragistics.Win.UltraWinGrid
                 {
                     View.Table.Columns.CollectionChanged -= TableColumnsChanged;
                     View.Table.Columns.CollectionChanged += TableColumnsChanged;
+                    View.Table.RowDeleting -= TableRowDeleting;
+                    View.Table.RowDeleting += TableRowDeleting;
                 }
                 SyncColumns();
             }
@@ -276,18 +279,38 @@ namespace Infragistics.Win.UltraWinGrid
         protected override void OnCurrentCellChanged(EventArgs e)
         {
             base.OnCurrentCellChanged(e);
+            RowActivated();
+        }
+
+        // AfterRowActivate is raised once for each row that becomes the current one; a row being
+        // deleted never does.
+        private void RowActivated()
+        {
             DataRowView item = CurrentRow == null ? null : CurrentRow.DataBoundItem as DataRowView;
-            DataRow row = item == null ? null : item.Row;
+            DataRow row = item == null || (item.Row.RowState & (DataRowState.Detached | DataRowState.Deleted)) != 0 ? null : item.Row;
             if (row == activeRow) return;
             activeRow = row;
             if (row != null && AfterRowActivate != null) AfterRowActivate(this, EventArgs.Empty);
         }
 
-        // A removed row leaves the selection, and no other row takes its place.
+        private void TableRowDeleting(object sender, DataRowChangeEventArgs e)
+        {
+            selectedWhileDeleting = SelectedRows.Cast<DataGridViewRow>().Select(r => ((DataRowView)r.DataBoundItem).Row).Where(r => r != e.Row).ToList();
+        }
+
+        // A deleted row leaves the selection; the other selected rows stay selected, and no other
+        // row takes its place.
         protected override void OnRowsRemoved(DataGridViewRowsRemovedEventArgs e)
         {
             base.OnRowsRemoved(e);
+            RowActivated();
+            if (selectedWhileDeleting == null) return;
             ClearSelection();
+            foreach (DataGridViewRow r in base.Rows)
+            {
+                if (selectedWhileDeleting.Contains(((DataRowView)r.DataBoundItem).Row)) r.Selected = true;
+            }
+            selectedWhileDeleting = null;
         }
 
         protected override void OnCellDoubleClick(DataGridViewCellEventArgs e)
@@ -302,6 +325,17 @@ namespace Infragistics.Win.UltraWinGrid
             if (e.RowIndex < 0 || e.ColumnIndex < 0) return;
             UltraGridCell cell = Rows[e.RowIndex].Cells[base.Columns[e.ColumnIndex].Name];
             if (cell.Column.Style == ColumnStyle.Button && ClickCellButton != null) ClickCellButton(this, new CellEventArgs(cell));
+        }
+
+        // A check box shows checked for the value 1.
+        protected override void OnCellPainting(DataGridViewCellPaintingEventArgs e)
+        {
+            base.OnCellPainting(e);
+            if (e.RowIndex < 0 || e.ColumnIndex < 0 || !(base.Columns[e.ColumnIndex] is DataGridViewCheckBoxColumn)) return;
+            e.PaintBackground(e.ClipBounds, (e.State & DataGridViewElementStates.Selected) != 0);
+            Rectangle box = new Rectangle(e.CellBounds.X + (e.CellBounds.Width - 13) / 2, e.CellBounds.Y + (e.CellBounds.Height - 13) / 2, 13, 13);
+            ControlPaint.DrawCheckBox(e.Graphics, box, Equals(e.Value, 1) ? ButtonState.Checked : ButtonState.Normal);
+            e.Handled = true;
         }
 
         protected override void OnCellFormatting(DataGridViewCellFormattingEventArgs e)

@@ -88,7 +88,7 @@ namespace ActualizacoesClient.Tests
 
         // Runs acao on the first shown form that fits, once it is there. The timer ticks inside
         // the loop of a modal dialog too.
-        public static void QuandoAbrir(Func<Form, bool> qual, Action<Form> acao)
+        public static System.Windows.Forms.Timer QuandoAbrir(Func<Form, bool> qual, Action<Form> acao)
         {
             System.Windows.Forms.Timer t = new System.Windows.Forms.Timer();
             t.Interval = 100;
@@ -101,6 +101,7 @@ namespace ActualizacoesClient.Tests
                 acao(f);
             };
             t.Start();
+            return t;
         }
 
         // Answers an Efun.AlertB dialog with the button of that caption; returns its message.
@@ -126,16 +127,30 @@ namespace ActualizacoesClient.Tests
             }
         }
 
-        // The installs of that file recorded in the local database.
-        public static int Instalacoes(string ficheiro)
+        // A count from the local database; @valor takes valor.
+        public static int Conta(string sql, string valor = null)
         {
             using (SqlCeConnection conn = new SqlCeConnection(MainMod.connLocal))
             {
                 conn.Open();
-                SqlCeCommand cmd = new SqlCeCommand("Select count(*) from suporte where filename=@filename", conn);
-                cmd.Parameters.AddWithValue("@filename", ficheiro);
+                SqlCeCommand cmd = new SqlCeCommand(sql, conn);
+                cmd.Parameters.AddWithValue("@valor", valor);
                 return Convert.ToInt32(cmd.ExecuteScalar());
             }
+        }
+
+        public static int Instalacoes(string ficheiro)
+        {
+            return Conta("Select count(*) from suporte where filename=@valor", ficheiro);
+        }
+
+        // An install of name at that moment, recorded the way the client records one.
+        public static void Instalacao(string name, DateTime quando, string maquina)
+        {
+            string ficheiro = Path.Combine(PastaNova(), name);
+            File.WriteAllText(ficheiro, "");
+            File.SetLastWriteTime(ficheiro, quando);
+            MainMod.UpdateSuporteDB(ficheiro, maquina);
         }
 
         public static bool Escuta(int porta)

@@ -25,15 +25,6 @@ namespace ActualizacoesClient.Tests
             get { return Path.Combine(cliente.Dados, "Temp"); }
         }
 
-        // An install of name at that moment, recorded the way the client records one.
-        private void Instalacao(string name, DateTime quando, string maquina)
-        {
-            string ficheiro = Path.Combine(Ambiente.PastaNova(), name);
-            File.WriteAllText(ficheiro, "");
-            File.SetLastWriteTime(ficheiro, quando);
-            MainMod.UpdateSuporteDB(ficheiro, maquina);
-        }
-
         [Fact]
         public void Getfil_fetches_the_program_into_appdir_and_runs_it_there_with_the_command_line()
         {
@@ -57,8 +48,9 @@ namespace ActualizacoesClient.Tests
             Assert.Equal(wsuporte.Length, novo.size);
             Assert.Equal("1.0.0", novo.ver);
 
-            // An install a second later than the file's date makes it old for that machine only.
-            Instalacao("wsuporte.exe", wsuporte.LastWriteTime.AddSeconds(1), maquina);
+            // An install a second later than the file's date makes it old for that machine only;
+            // machine names compare without regard to case, as in SQL Server Compact.
+            Ambiente.Instalacao("wsuporte.exe", wsuporte.LastWriteTime.AddSeconds(1), maquina.ToUpper());
             FicheiroInformacao instalado = Ambiente.Comando(cliente.Porta, "GETSUP:wsuporte.exe;" + maquina);
             Assert.Equal(-1, instalado.status);
             Assert.Equal("Não existe Actualização", instalado.exceptionerror);
@@ -82,8 +74,8 @@ namespace ActualizacoesClient.Tests
 
             // The latest install, in data+hora order, is later than the listed date. The older one
             // has the larger sum of year and hour, so adding them as numbers would pick it.
-            Instalacao("wsuporte.exe", new DateTime(2025, 1, 1, 23, 0, 0), maquina);
-            Instalacao("wsuporte.exe", new DateTime(DateTime.Now.Year + 1, 1, 1, 0, 0, 0), maquina);
+            Ambiente.Instalacao("wsuporte.exe", new DateTime(2025, 1, 1, 23, 0, 0), maquina);
+            Ambiente.Instalacao("wsuporte.exe", new DateTime(DateTime.Now.Year + 1, 1, 1, 0, 0, 0), maquina);
             Assert.Equal(0, Ambiente.Comando(cliente.Porta, "GETVER:getter.exe;" + maquina).suporte);
 
             FicheiroInformacao inexistente = Ambiente.Comando(cliente.Porta, "GETVER:nada.exe;" + maquina);
