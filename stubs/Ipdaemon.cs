@@ -104,7 +104,7 @@ namespace nsoftware.IPWorks
 
         protected override void Dispose(bool disposing)
         {
-            Shutdown();
+            if (disposing) Shutdown();
             base.Dispose(disposing);
         }
 

@@ -345,9 +345,10 @@ namespace Infragistics.Win.UltraWinGrid
             UltraGridColumn column = Column(base.Columns[e.ColumnIndex].Name);
             try
             {
-                if (column.ValueList != null && column.ValueList.DisplayText(e.Value) != null)
+                string text = column.ValueList == null ? null : column.ValueList.DisplayText(e.Value);
+                if (text != null)
                 {
-                    e.Value = column.ValueList.DisplayText(e.Value);
+                    e.Value = text;
                     e.FormattingApplied = true;
                 }
                 else if (column.Style == ColumnStyle.Image && e.Value is byte[])

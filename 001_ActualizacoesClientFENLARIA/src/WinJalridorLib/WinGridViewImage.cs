@@ -9,7 +9,8 @@ namespace WinJalridorLib {
     /// </summary>
     public class WinGridViewImage : Form {
         public WinGridViewImage(UltraGrid grid, int columnIndex) {
-            object valor = grid.ActiveRow.Cells[columnIndex].Value;
+            UltraGridCell celula = grid.ActiveRow.Cells[columnIndex];
+            object valor = celula.Value;
             Image imagem = valor as Image ?? Funcoes.ByteArrayToImage((byte[])valor);
             Panel painel = new Panel();
             painel.Dock = DockStyle.Fill;
@@ -23,7 +24,7 @@ namespace WinJalridorLib {
             this.ClientSize = new Size(System.Math.Min(imagem.Width, area.Width - 40), System.Math.Min(imagem.Height, area.Height - 40));
             this.MinimizeBox = false;
             this.ShowInTaskbar = false;
-            this.Text = grid.ActiveRow.Cells[columnIndex].Column.Key;
+            this.Text = celula.Column.Key;
         }
     }
 }
