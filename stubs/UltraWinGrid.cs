@@ -153,8 +153,8 @@ namespace Infragistics.Win.UltraWinGrid
     public class UltraGrid : DataGridView
     {
         private readonly Dictionary<string, UltraGridColumn> columns = new Dictionary<string, UltraGridColumn>(StringComparer.OrdinalIgnoreCase);
-        private DataRow activeRow;
-        private List<DataRow> selectedWhileDeleting;
+        private DataRow activeRow, activeBeforeReset;
+        private List<DataRow> selectedWhileDeleting, selectedBeforeReset, selectedRecords = new List<DataRow>();
 
         public event DoubleClickRowEventHandler DoubleClickRow;
         public event CellEventHandler ClickCellButton;
@@ -191,6 +191,12 @@ namespace Infragistics.Win.UltraWinGrid
             get { return base.DataSource; }
             set
             {
+                // Heard before the grid's binding rebuilds its rows from the view.
+                if (value is DataView)
+                {
+                    ((DataView)value).ListChanged -= ViewResetting;
+                    ((DataView)value).ListChanged += ViewResetting;
+                }
                 base.DataSource = value;
                 if (View != null)
                 {
@@ -280,6 +286,57 @@ namespace Infragistics.Win.UltraWinGrid
         {
             base.OnCurrentCellChanged(e);
             RowActivated();
+            Invalidate();
+        }
+
+        // A row's record is the view's item at the row's position.
+        private static DataRow Record(DataGridViewRow row)
+        {
+            return ((DataRowView)row.DataBoundItem).Row;
+        }
+
+        // The selected records are kept as the selection changes: once the view is sorted, the
+        // rows' positions give other records.
+        protected override void OnSelectionChanged(EventArgs e)
+        {
+            base.OnSelectionChanged(e);
+            selectedRecords = SelectedRows.Cast<DataGridViewRow>().Where(r => r.DataBoundItem != null).Select(Record).ToList();
+        }
+
+        // A reset of the view (a sort) rebuilds the grid's rows; the active and selected rows
+        // follow their records, as they do in Infragistics.
+        private void ViewResetting(object sender, System.ComponentModel.ListChangedEventArgs e)
+        {
+            if (e.ListChangedType != System.ComponentModel.ListChangedType.Reset) return;
+            activeBeforeReset = activeRow;
+            selectedBeforeReset = selectedRecords;
+        }
+
+        private void ViewReset(object sender, System.ComponentModel.ListChangedEventArgs e)
+        {
+            if (e.ListChangedType != System.ComponentModel.ListChangedType.Reset || selectedBeforeReset == null) return;
+            DataGridViewRow active = base.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => Record(r) == activeBeforeReset);
+            if (active != null) ActiveRow = Rows[active.Index];
+            SelectRecords(selectedBeforeReset);
+            selectedBeforeReset = null;
+        }
+
+        private void SelectRecords(List<DataRow> records)
+        {
+            ClearSelection();
+            foreach (DataGridViewRow r in base.Rows)
+            {
+                if (records.Contains(Record(r))) r.Selected = true;
+            }
+        }
+
+        // Heard after the grid has rebuilt its rows from the view.
+        protected override void OnDataBindingComplete(DataGridViewBindingCompleteEventArgs e)
+        {
+            base.OnDataBindingComplete(e);
+            CurrencyManager manager = (CurrencyManager)BindingContext[DataSource, DataMember];
+            manager.ListChanged -= ViewReset;
+            manager.ListChanged += ViewReset;
         }
 
         // AfterRowActivate is raised once for each row that becomes the current one; a row being
@@ -295,7 +352,7 @@ namespace Infragistics.Win.UltraWinGrid
 
         private void TableRowDeleting(object sender, DataRowChangeEventArgs e)
         {
-            selectedWhileDeleting = SelectedRows.Cast<DataGridViewRow>().Select(r => ((DataRowView)r.DataBoundItem).Row).Where(r => r != e.Row).ToList();
+            selectedWhileDeleting = SelectedRows.Cast<DataGridViewRow>().Select(Record).Where(r => r != e.Row).ToList();
         }
 
         // A deleted row leaves the selection; the other selected rows stay selected, and no other
@@ -305,11 +362,7 @@ namespace Infragistics.Win.UltraWinGrid
             base.OnRowsRemoved(e);
             RowActivated();
             if (selectedWhileDeleting == null) return;
-            ClearSelection();
-            foreach (DataGridViewRow r in base.Rows)
-            {
-                if (selectedWhileDeleting.Contains(((DataRowView)r.DataBoundItem).Row)) r.Selected = true;
-            }
+            SelectRecords(selectedWhileDeleting);
             selectedWhileDeleting = null;
         }
 
@@ -343,6 +396,13 @@ namespace Infragistics.Win.UltraWinGrid
             base.OnCellFormatting(e);
             if (e.RowIndex < 0 || e.ColumnIndex < 0) return;
             UltraGridColumn column = Column(base.Columns[e.ColumnIndex].Name);
+            // The active row shows ActiveRowAppearance's colours, selected or not.
+            Infragistics.Win.Appearance active = DisplayLayout.Bands[0].Override.ActiveRowAppearance;
+            if (CurrentRow != null && e.RowIndex == CurrentRow.Index)
+            {
+                if (!active.BackColor.IsEmpty) e.CellStyle.BackColor = e.CellStyle.SelectionBackColor = active.BackColor;
+                if (!active.ForeColor.IsEmpty) e.CellStyle.ForeColor = e.CellStyle.SelectionForeColor = active.ForeColor;
+            }
             try
             {
                 string text = column.ValueList == null ? null : column.ValueList.DisplayText(e.Value);
@@ -681,7 +741,9 @@ namespace Infragistics.Win.UltraWinGrid
         {
             this.row = row;
             Column = column;
-            Appearance = new Infragistics.Win.Appearance();
+            // It starts from the grid cell's colours, so a change of one keeps the other.
+            DataGridViewCellStyle current = GridCell.Style;
+            Appearance = new Infragistics.Win.Appearance { ForeColor = current.ForeColor, BackColor = current.BackColor };
             Appearance.Changed = () =>
             {
                 DataGridViewCellStyle style = GridCell.Style;

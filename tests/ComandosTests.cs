@@ -123,6 +123,38 @@ namespace ActualizacoesClient.Tests
         }
     }
 
+    // One client a machine: a second one ends at its start, and the launcher waits for the old
+    // one to end before it starts the client again.
+    public class InstanciaTests : IClassFixture<Cliente>
+    {
+        private readonly Cliente cliente;
+
+        public InstanciaTests(Cliente cliente)
+        {
+            this.cliente = cliente;
+        }
+
+        [Fact]
+        public void A_second_client_ends_at_its_start()
+        {
+            Process segundo = Ambiente.Inicia("ActualizacoesClientFENLARIA.exe", "", cliente.Home);
+            bool terminou = segundo.WaitForExit(20000);
+            Ambiente.Termina(segundo);
+            Assert.True(terminou);
+        }
+
+        [Fact]
+        public void The_launcher_starts_the_client_only_once_the_old_one_has_ended()
+        {
+            Process lancador = Ambiente.Inicia("ActualizacoesClientLaunch.exe", "", cliente.Home);
+            Assert.False(lancador.WaitForExit(3000));
+
+            Ambiente.Termina(cliente.Processo);
+            Assert.True(lancador.WaitForExit(10000));
+            Ambiente.Espera(() => Ambiente.Escuta(cliente.Porta), "the client started again by the launcher");
+        }
+    }
+
     // Copia.exe alone, as formMenu starts it.
     public class CopiaTests : IClassFixture<Servidor>
     {

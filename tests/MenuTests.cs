@@ -79,7 +79,8 @@ namespace ActualizacoesClient.Tests
             Ambiente.NovaMaquina();
             formMenu menu = Inicia(MainMod.portlocal);
 
-            typeof(NotifyIcon).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Icone(menu), new object[] { EventArgs.Empty });
+            MethodInfo duploClique = typeof(NotifyIcon).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance);
+            duploClique.Invoke(Icone(menu), new object[] { EventArgs.Empty });
             Assert.True(menu.Visible);
             Assert.Equal(FormWindowState.Normal, menu.WindowState);
             Assert.Equal(30, menu.Top);
@@ -87,6 +88,10 @@ namespace ActualizacoesClient.Tests
 
             menu.MainMenuStrip.Items[1].PerformClick();
             Ambiente.Espera(() => !menu.Visible, "hidden after Fechar", 10);
+
+            // Shown again after Fechar, it is visible, not left hidden behind its frame.
+            duploClique.Invoke(Icone(menu), new object[] { EventArgs.Empty });
+            Assert.True(menu.Visible);
             FechaServico(menu);
         }
 

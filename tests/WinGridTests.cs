@@ -96,6 +96,18 @@ namespace ActualizacoesClient.Tests
             Assert.Equal("C", seleccionadas.Last());
             Assert.Equal(new object[] { 2 }, grid.RegistosSeleccionados());
 
+            // The row colours keep each other, and the active row shows LightBlue on Black.
+            grid.MudaForeColorLinha(Color.Red, 0);
+            grid.MudaBackgroundColorLinha(Color.Yellow, 0);
+            Assert.Equal(Color.Red, Linha(0).Cells["Nome"].Style.ForeColor);
+            Assert.Equal(Color.Yellow, Linha(0).Cells["Nome"].Style.BackColor);
+            foreach (int linha in new[] { 0, 2 })
+            {
+                DataGridViewCellFormattingEventArgs formato = new DataGridViewCellFormattingEventArgs(0, linha, "", typeof(string), new DataGridViewCellStyle());
+                typeof(DataGridView).GetMethod("OnCellFormatting", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Ultra, new object[] { formato });
+                Assert.Equal(linha == 2 ? Color.LightBlue : Color.Empty, formato.CellStyle.SelectionBackColor);
+            }
+
             // Single selection ignores SeleccionaTodos; multiple selection takes every row.
             grid.SeleccionaTodos();
             Assert.Single(grid.RegistosSeleccionados());

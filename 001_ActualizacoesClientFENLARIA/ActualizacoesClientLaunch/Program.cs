@@ -1,6 +1,8 @@
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
+using ActualizacoesClientFENLARIA;
 
 namespace ActualizacoesClientLaunch
 {
@@ -10,7 +12,7 @@ namespace ActualizacoesClientLaunch
     {
         static void Main()
         {
-            while (Process.GetProcessesByName("ActualizacoesClientFENLARIA").Length > 0)
+            while (Process.GetProcesses().Any(p => Processos.NomePrograma(p) == "ActualizacoesClientFENLARIA"))
             {
                 Thread.Sleep(500);
             }

@@ -25,6 +25,11 @@ namespace ActualizacoesClientFENLARIA
         public formMenu()
         {
             InitializeComponent();
+            // Under Mono the designer's Minimized becomes the initial state the window manager
+            // gives the window whenever it is shown, out of step with Mono: an empty frame at
+            // start, and shows that formMenu_Resize hides again. Under Mono the window is created
+            // Normal; formMenu_Load minimizes it as before.
+            if (Type.GetType("Mono.Runtime") != null) this.WindowState = FormWindowState.Normal;
             MainMod.SetIcon(this);
 
             ipServer.InvokeThrough = this;
@@ -65,6 +70,10 @@ namespace ActualizacoesClientFENLARIA
 
         private void fecharToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            // Under Mono minimizing goes through the window manager, and a window shown again
+            // afterwards still counts as minimized until the manager's answer comes, so
+            // formMenu_Resize hides it at once; under Mono Fechar hides it directly.
+            if (Type.GetType("Mono.Runtime") != null) { this.Hide(); return; }
             this.WindowState = FormWindowState.Minimized;
         }
 
@@ -73,9 +82,25 @@ namespace ActualizacoesClientFENLARIA
             if (FormWindowState.Minimized == this.WindowState)
             {
                 this.Hide();
+                if (Type.GetType("Mono.Runtime") != null && this.IsHandleCreated) Retira();
             }
 
            
+        }
+
+        // Mono hides a window without telling the window manager (ICCCM 4.1.4), so at start, when
+        // Mono maps the window and hides it again at once, the manager can still map it afterwards
+        // and keep its empty frame on screen. XWithdrawWindow, on Mono's own X connection so that
+        // it comes after that map, tells the manager.
+        [System.Runtime.InteropServices.DllImport("libX11")]
+        static extern int XWithdrawWindow(IntPtr display, IntPtr window, int screen);
+
+        void Retira()
+        {
+            System.Reflection.Assembly swf = typeof(Form).Assembly;
+            IntPtr display = (IntPtr)swf.GetType("System.Windows.Forms.XplatUIX11").GetField("DisplayHandle", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            object hwnd = swf.GetType("System.Windows.Forms.Hwnd").GetMethod("ObjectFromHandle").Invoke(null, new object[] { this.Handle });
+            XWithdrawWindow(display, (IntPtr)hwnd.GetType().GetProperty("WholeWindow").GetValue(hwnd, null), 0);
         }
 
         private void notifyIcon1_DoubleClick(object sender, EventArgs e)
@@ -102,7 +127,7 @@ namespace ActualizacoesClientFENLARIA
             foreach (Process proc in procs)
             {
                 if (actualProcess.Id != proc.Id && // Don't check current process since we know it is running.
-                    actualProcess.ProcessName == proc.ProcessName && // Check for same process name
+                    actualProcess.ProcessName == Processos.NomePrograma(proc) && // Check for same process name
                     proc.SessionId == actualProcess.SessionId) // Check for same session id. Name also appears in other sessions.
                 {
                     actualProcess.Dispose();
