@@ -69,6 +69,12 @@ namespace ActualizacoesClient.Tests
             ((NumericUpDown)f.Controls["numPortLocal"]).Value = portaLocal;
         }
 
+        // A user's click on a grid's column header.
+        public static void Cabecalho(DataGridView grid, string coluna)
+        {
+            typeof(DataGridView).GetMethod("OnColumnHeaderMouseClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(grid, new object[] { new DataGridViewCellMouseEventArgs(grid.Columns[coluna].Index, -1, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)) });
+        }
+
         public static void Carrega(Form f, string botao)
         {
             ((Button)f.Controls[botao]).PerformClick();

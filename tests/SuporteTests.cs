@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using ActualizacoesClientFENLARIA;
 using WinJalridorLib;
@@ -40,8 +39,7 @@ namespace ActualizacoesClient.Tests
                 Assert.Equal(2, Ambiente.Instalacoes("wsuporte.exe"));
 
                 // A click on the Data header sorts oldest first; the selection keeps its record.
-                DataGridView g = (DataGridView)suporte.Controls[0];
-                typeof(DataGridView).GetMethod("OnColumnHeaderMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(g, new object[] { new DataGridViewCellMouseEventArgs(g.Columns["Data"].Index, -1, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)) });
+                Ambiente.Cabecalho((DataGridView)suporte.Controls[0], "Data");
                 Assert.Equal("2026-01-01", suporte.LeConteudo(0, "Data", true));
 
                 Ambiente.Responde("Sim");

@@ -125,9 +125,7 @@ namespace ActualizacoesClient.Tests
         public void Header_clicks_sort_through_BeforeSortChange_and_Ordena_Filtra_Procura_work_on_the_view()
         {
             Nomes("b", "C", "a");
-            MethodInfo clique = typeof(DataGridView).GetMethod("OnColumnHeaderMouseClick", BindingFlags.NonPublic | BindingFlags.Instance);
-            int coluna = ((DataGridView)Ultra).Columns["Nome"].Index;
-            Action cabecalho = () => clique.Invoke(Ultra, new object[] { new DataGridViewCellMouseEventArgs(coluna, -1, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)) });
+            Action cabecalho = () => Ambiente.Cabecalho(Ultra, "Nome");
 
             cabecalho();
             Assert.Equal(new[] { "a", "b", "C" }, Vistos());
