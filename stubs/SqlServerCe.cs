@@ -56,6 +56,7 @@ namespace System.Data.SqlServerCe
 
         public void Open()
         {
+            if (inner != null) throw new InvalidOperationException("The connection is already open.");
             string file = DataSource(ConnectionString);
             if (!File.Exists(file)) throw new IOException("The database file cannot be found: " + file);
             inner = new SqliteConnection("Data Source=" + file);

@@ -189,8 +189,7 @@ namespace ActualizacoesClient.Tests
                     if (n == 0) break;
                     xml += Encoding.UTF8.GetString(buffer, 0, n);
                 }
-                // The client sends its whole buffer, zeros after the XML included.
-                xml = xml.TrimStart('\uFEFF').TrimEnd('\0');
+                xml = xml.TrimStart('\uFEFF');
                 return (FicheiroInformacao)new XmlSerializer(typeof(FicheiroInformacao)).Deserialize(new StringReader(xml));
             }
         }

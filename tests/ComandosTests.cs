@@ -137,10 +137,12 @@ namespace ActualizacoesClient.Tests
         [Fact]
         public void A_second_client_ends_at_its_start()
         {
-            Process segundo = Ambiente.Inicia("ActualizacoesClientFENLARIA.exe", "", cliente.Home);
+            Process segundo = Ambiente.Inicia("ActualizacoesClientFENLARIA.exe", "", cliente.Home, true);
             bool terminou = segundo.WaitForExit(20000);
             Ambiente.Termina(segundo);
             Assert.True(terminou);
+            // It stops at the other client, not at an error of its own.
+            Assert.DoesNotContain("InvalidOperationException", segundo.StandardOutput.ReadToEnd());
         }
 
         [Fact]
@@ -175,13 +177,18 @@ namespace ActualizacoesClient.Tests
         }
 
         [Fact]
-        public void Fetches_the_file_into_a_folder_whose_name_the_system_split_at_a_space()
+        public void Fetches_the_file_into_a_folder_whose_name_the_system_split_at_a_space_and_from_an_IPv6_address()
         {
             string pasta = Path.Combine(Ambiente.PastaNova(), "com espaco");
             Directory.CreateDirectory(pasta);
             int status;
             Assert.Equal("1", Copia(string.Format("x.txt*{0}*127.0.0.1*{1}*u*p*d", pasta, servidor.Porta), out status));
             Assert.Equal(1, status);
+            Assert.Equal("conteudo", File.ReadAllText(Path.Combine(pasta, "x.txt")));
+
+            // A server at an IPv6 address.
+            pasta = Ambiente.PastaNova();
+            Assert.Equal("1", Copia(string.Format("x.txt*{0}*::1*{1}*u*p*d", pasta, servidor.Porta), out status));
             Assert.Equal("conteudo", File.ReadAllText(Path.Combine(pasta, "x.txt")));
         }
 

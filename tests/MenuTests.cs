@@ -173,6 +173,7 @@ namespace ActualizacoesClient.Tests
             // Mono disposes a form that closes in its Load, and Show then throws.
             Record.Exception(() => menu.Show());
             Assert.True(menu.IsDisposed);
+            Assert.False(Ambiente.Escuta(MainMod.portlocal));
         }
 
         [Fact]

@@ -163,6 +163,11 @@ namespace ActualizacoesClient.Tests
             grid.ImportaXMLString(xml);
             Assert.Equal(new[] { "A", "B" }, Vistos());
             Assert.Equal(2, grid.DuasColunasCompletas("Nome", "Activo").Tables[0].Rows.Count);
+
+            // Emptied of its columns too, the grid's DataSet holds what is built after.
+            grid.LimpaMesmoTudo();
+            Nomes("C");
+            Assert.Equal("C", grid.ConteudoGridDataSet.Tables[0].Rows[0]["Nome"]);
         }
 
         [Fact]
@@ -191,9 +196,24 @@ namespace ActualizacoesClient.Tests
             {
                 conn.Open();
                 new SqlCeCommand("Update Suporte set FileName='novo.exe' where FileName='wsuporte.exe'", conn).ExecuteNonQuery();
+                grid.UpdateRegisto((int)grid.LeConteudo(0, "NumRegisto"), true);
+                Assert.Equal("novo.exe", ((string)grid.LeConteudo(0, "FileName")).Trim());
+
+                // The selected record refreshes through SQL Server Compact too.
+                new SqlCeCommand("Update Suporte set FileName='outro.exe' where FileName='novo.exe'", conn).ExecuteNonQuery();
+                grid.SeleccionaLinha(0);
+                grid.UpdateRegistoSeleccionado(true);
+                Assert.Equal("outro.exe", ((string)grid.LeConteudo(0, "FileName")).Trim());
             }
-            grid.UpdateRegisto((int)grid.LeConteudo(0, "NumRegisto"), true);
-            Assert.Equal("novo.exe", ((string)grid.LeConteudo(0, "FileName")).Trim());
+
+            // A refresh of a record the grid doesn't hold, or a load that fails, leaves the
+            // connection closed for the next load.
+            string sql = "Select NumRegisto, FileName, Data from Suporte where 1=1";
+            Assert.ThrowsAny<Exception>(() => grid.UpdateRegisto(Ambiente.Conta("Select NumRegisto from Suporte where FileName=@valor", "app.exe"), false));
+            grid.Carrega(sql);
+            Assert.ThrowsAny<Exception>(() => grid.Carrega("Select NumRegisto from Nada where 1=1"));
+            grid.Carrega(sql);
+            Assert.Equal(1, grid.Rows.Count);
         }
 
         [Fact]

@@ -36,6 +36,8 @@ namespace ActualizacoesClientFENLARIA
             ipServer.OnConnected += new nsoftware.IPWorks.Ipdaemon.OnConnectedHandler(ipServer_OnConnected);
             ipServer.OnDataIn += new nsoftware.IPWorks.Ipdaemon.OnDataInHandler(ipServer_OnDataIn);
             timerActualizaWActualizacoes.Elapsed += new System.Timers.ElapsedEventHandler(timerActualizaWActualizacoes_Elapsed);
+            // Elapsed closes the service and the window, so it runs on the window's thread.
+            timerActualizaWActualizacoes.SynchronizingObject = this;
         }
 
 
@@ -132,6 +134,7 @@ namespace ActualizacoesClientFENLARIA
                 {
                     actualProcess.Dispose();
                     this.Close();
+                    return;
                 }
             }
 
@@ -154,6 +157,7 @@ namespace ActualizacoesClientFENLARIA
                     if (MainMod.ipaddress.Length == 0)
                     {
                         this.Close();
+                        return;
                     }
                 }
                 else if (MainMod.lingua == "EN")
@@ -163,6 +167,7 @@ namespace ActualizacoesClientFENLARIA
                     if (MainMod.ipaddress.Length == 0)
                     {
                         this.Close();
+                        return;
                     }
                 }
                 setLanguage();
@@ -267,7 +272,7 @@ namespace ActualizacoesClientFENLARIA
                    
                     pp = new Process();
                     pp.StartInfo.WorkingDirectory = appdir;
-                    pp.StartInfo.FileName = Path.Combine(appdir, filename);
+                    pp.StartInfo.FileName = Path.Combine(appdir, Path.GetFileName(filename));
                     pp.StartInfo.Arguments = cmdline;
                     pp.StartInfo.UseShellExecute = true;
                     MainMod.WriteLog(string.Format("starting exe {0} ", filename), "", false);
@@ -334,7 +339,7 @@ namespace ActualizacoesClientFENLARIA
                     try
                     {
 
-                        ipServer.Send(e.ConnectionId, objmem.GetBuffer());
+                        ipServer.Send(e.ConnectionId, objmem.ToArray());
                     }
                     catch
                     {
@@ -385,7 +390,7 @@ namespace ActualizacoesClientFENLARIA
                     try
                     {
                         pp = new Process();
-                        pp.StartInfo.FileName = string.Format("{0}\\{1}", MainMod.PathLocalFilesTemp, filename);
+                        pp.StartInfo.FileName = string.Format("{0}\\{1}", MainMod.PathLocalFilesTemp, Path.GetFileName(filename));
                         pp.StartInfo.Arguments = cmdline;
                         pp.StartInfo.UseShellExecute = false;
                         pp.StartInfo.LoadUserProfile = true;
@@ -406,7 +411,7 @@ namespace ActualizacoesClientFENLARIA
                         pp.WaitForExit();
                         MainMod.WriteLog(string.Format("end  {0} ", pp.StartInfo.FileName), "", false);
 
-                        MainMod.UpdateSuporteDB(string.Format("{0}\\{1}", MainMod.PathLocalFilesTemp, filename), Environment.MachineName);
+                        MainMod.UpdateSuporteDB(string.Format("{0}\\{1}", MainMod.PathLocalFilesTemp, Path.GetFileName(filename)), Environment.MachineName);
 
                         pp = new Process();
                         pp.StartInfo.WorkingDirectory = pasta;
@@ -435,7 +440,7 @@ namespace ActualizacoesClientFENLARIA
                     string destino = stra[2];
                     string pasta = stra[3];
                     string cmdline = stra[4];
-                    m_file = filename;
+                    m_file = Path.GetFileName(filename);
                     m_cmdline = cmdline;
                     
 
@@ -556,7 +561,7 @@ namespace ActualizacoesClientFENLARIA
 
                         try
                         {
-                            ipServer.Send(e.ConnectionId, objmem.GetBuffer());
+                            ipServer.Send(e.ConnectionId, objmem.ToArray());
                         }
                         catch
                         {
@@ -578,7 +583,7 @@ namespace ActualizacoesClientFENLARIA
                         xmls.Serialize(objmem, fileinformationError);
                         try
                         {
-                            ipServer.Send(e.ConnectionId, objmem.GetBuffer());
+                            ipServer.Send(e.ConnectionId, objmem.ToArray());
                         }
                         catch
                         {

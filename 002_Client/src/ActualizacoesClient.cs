@@ -36,7 +36,7 @@ namespace Client
 
             IPEndPoint iPEndPoint = new IPEndPoint(iPAddress, port);
 
-            Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.IP);
+            Socket socket = new Socket(iPAddress.AddressFamily, SocketType.Stream, ProtocolType.IP);
             
             try
             {
@@ -66,8 +66,8 @@ namespace Client
                 if (socket.Connected)
                 {
                     socket.Disconnect(false);
-                    socket.Close();
                 }
+                socket.Close();
                 f.status = -2;
                 f.exceptionerror = e.Message;
             }
@@ -100,7 +100,7 @@ namespace Client
 
             IPEndPoint iPEndPoint = new IPEndPoint(iPAddress, port);
 
-            Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.IP);
+            Socket socket = new Socket(iPAddress.AddressFamily, SocketType.Stream, ProtocolType.IP);
             try
             {
                 socket.Connect(iPAddress, port);
@@ -134,6 +134,7 @@ namespace Client
                     ficheiro.Close();
 
                     socket.Disconnect(false);
+                    socket.Close();
 
                     status = 1;
                 }
@@ -145,8 +146,8 @@ namespace Client
                 if (socket.Connected)
                 {
                     socket.Disconnect(false);
-                    socket.Close();
                 }
+                socket.Close();
             }
             return status;
         }

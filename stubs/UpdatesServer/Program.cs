@@ -25,9 +25,18 @@ namespace UpdatesServer
             string folder = Path.GetFullPath(args[0]);
             int port = args.Length > 1 ? int.Parse(args[1]) : 4443;
             EscreveLista(folder);
+            // On both loopback addresses, as a server whose name resolves to either.
+            TcpListener listener6 = new TcpListener(IPAddress.IPv6Loopback, port);
+            listener6.Start();
+            new Thread(() => Escuta(listener6, folder)) { IsBackground = true }.Start();
             TcpListener listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             Console.WriteLine("Serving {0} on port {1}", folder, port);
+            Escuta(listener, folder);
+        }
+
+        static void Escuta(TcpListener listener, string folder)
+        {
             while (true)
             {
                 TcpClient client = listener.AcceptTcpClient();

@@ -936,6 +936,8 @@ namespace WinJalridorLib {
             dt.Columns.Clear();
             dt.Rows.Clear();
             dt = new DataTable("Tabela");
+            dsBase.Tables.Clear();
+            dsBase.Tables.Add(dt);
             // A new view is built over the new table and the grid is rebound. The old view and
             // table are no longer shown.
             view = new DataView();
@@ -1031,39 +1033,42 @@ namespace WinJalridorLib {
             }
             command.CommandText = sql;
             connDB.Open();
-            System.Data.SqlClient.SqlDataAdapter adapter = new System.Data.SqlClient.SqlDataAdapter(command);
-            DataTable resultado = new DataTable();
-            adapter.Fill(resultado);
-            dt.Rows.Clear();
-            // The key is dropped for the load and restored at the end, as in CarregaDataTable.
-            // Duplicate NumRegisto values in the result surface when the key is restored, not
-            // while rows are added.
-            dt.PrimaryKey = new DataColumn[0];
-            if (pg != null) {
-                pg.Minimum = 0;
-                pg.Maximum = resultado.Rows.Count;
-            }
-            for (int i = 0; i <= resultado.Rows.Count - 1; i++) {
-                DataRow origem = resultado.Rows[i];
-                bool ignora = false;
-                DataRow nova = dt.NewRow();
-                FillDataRow(origem, ref nova);
-                try {
-                    if (onCarregaRegistoSQL != null) {
-                        // The handler may replace or skip the row, and its exceptions are
-                        // swallowed, as in CarregaDataTable.
-                        onCarregaRegistoSQL(this, ref nova, ref ignora);
-                    }
-                } catch {
-                }
-                if (!ignora) {
-                    dt.Rows.Add(nova);
-                }
+            try {
+                System.Data.SqlClient.SqlDataAdapter adapter = new System.Data.SqlClient.SqlDataAdapter(command);
+                DataTable resultado = new DataTable();
+                adapter.Fill(resultado);
+                dt.Rows.Clear();
+                // The key is dropped for the load and restored at the end, as in CarregaDataTable.
+                // Duplicate NumRegisto values in the result surface when the key is restored, not
+                // while rows are added.
+                dt.PrimaryKey = new DataColumn[0];
                 if (pg != null) {
-                    pg.Value = i;
+                    pg.Minimum = 0;
+                    pg.Maximum = resultado.Rows.Count;
                 }
+                for (int i = 0; i <= resultado.Rows.Count - 1; i++) {
+                    DataRow origem = resultado.Rows[i];
+                    bool ignora = false;
+                    DataRow nova = dt.NewRow();
+                    FillDataRow(origem, ref nova);
+                    try {
+                        if (onCarregaRegistoSQL != null) {
+                            // The handler may replace or skip the row, and its exceptions are
+                            // swallowed, as in CarregaDataTable.
+                            onCarregaRegistoSQL(this, ref nova, ref ignora);
+                        }
+                    } catch {
+                    }
+                    if (!ignora) {
+                        dt.Rows.Add(nova);
+                    }
+                    if (pg != null) {
+                        pg.Value = i;
+                    }
+                }
+            } finally {
+                connDB.Close();
             }
-            connDB.Close();
             dt.PrimaryKey = PrimaryKeys;
             Cursor.Current = Cursors.Default;
         }
@@ -1089,37 +1094,40 @@ namespace WinJalridorLib {
             }
             command.CommandText = sql;
             connDBSQLCE.Open();
-            System.Data.SqlServerCe.SqlCeDataAdapter adapter = new System.Data.SqlServerCe.SqlCeDataAdapter(command);
-            DataTable resultado = new DataTable();
-            adapter.Fill(resultado);
-            dt.Rows.Clear();
-            // The key is dropped for the load and restored at the end, as in CarregaDataTable.
-            dt.PrimaryKey = new DataColumn[0];
-            if (pg != null) {
-                pg.Minimum = 0;
-                pg.Maximum = resultado.Rows.Count;
-            }
-            for (int i = 0; i <= resultado.Rows.Count - 1; i++) {
-                DataRow origem = resultado.Rows[i];
-                bool ignora = false;
-                DataRow nova = dt.NewRow();
-                FillDataRow(origem, ref nova);
-                try {
-                    if (onCarregaRegistoSQL != null) {
-                        // The handler may replace or skip the row, and its exceptions are
-                        // swallowed, as in CarregaDataTable.
-                        onCarregaRegistoSQL(this, ref nova, ref ignora);
-                    }
-                } catch {
-                }
-                if (!ignora) {
-                    dt.Rows.Add(nova);
-                }
+            try {
+                System.Data.SqlServerCe.SqlCeDataAdapter adapter = new System.Data.SqlServerCe.SqlCeDataAdapter(command);
+                DataTable resultado = new DataTable();
+                adapter.Fill(resultado);
+                dt.Rows.Clear();
+                // The key is dropped for the load and restored at the end, as in CarregaDataTable.
+                dt.PrimaryKey = new DataColumn[0];
                 if (pg != null) {
-                    pg.Value = i;
+                    pg.Minimum = 0;
+                    pg.Maximum = resultado.Rows.Count;
                 }
+                for (int i = 0; i <= resultado.Rows.Count - 1; i++) {
+                    DataRow origem = resultado.Rows[i];
+                    bool ignora = false;
+                    DataRow nova = dt.NewRow();
+                    FillDataRow(origem, ref nova);
+                    try {
+                        if (onCarregaRegistoSQL != null) {
+                            // The handler may replace or skip the row, and its exceptions are
+                            // swallowed, as in CarregaDataTable.
+                            onCarregaRegistoSQL(this, ref nova, ref ignora);
+                        }
+                    } catch {
+                    }
+                    if (!ignora) {
+                        dt.Rows.Add(nova);
+                    }
+                    if (pg != null) {
+                        pg.Value = i;
+                    }
+                }
+            } finally {
+                connDBSQLCE.Close();
             }
-            connDBSQLCE.Close();
             dt.PrimaryKey = PrimaryKeys;
             Cursor.Current = Cursors.Default;
         }
@@ -1167,7 +1175,7 @@ namespace WinJalridorLib {
             }
             // Nothing happens when there is no numregisto column or its value is 0.
             if (numRegisto > 0) {
-                UpdateRegisto(numRegisto, mvTabelaNumRegisto, Select);
+                UpdateRegisto(numRegisto, Select);
                 if (!imagensNoTamanhoMinimo) {
                     // Rows are resized to their content only when images are not kept at their
                     // minimum size.
@@ -1203,24 +1211,28 @@ namespace WinJalridorLib {
                 sql = sql + " Order By " + OrderBy;
             }
             System.Data.SqlClient.SqlCommand command = new System.Data.SqlClient.SqlCommand(sql, connDB);
-            System.Data.SqlClient.SqlDataReader reader = command.ExecuteReader();
-            // Only the first returned row is used. If no row is returned, the grid row is left as
-            // it was.
-            if (reader.Read()) {
-                // Find searches by the primary key, which CriaColunaBase sets only for a column
-                // named numregisto. The record must already be in the table, or row is null and
-                // the update below throws.
-                DataRow row = dt.Rows.Find(NumRegisto);
-                UpdateSQLReaderToDataRow(reader, row);
-                if (Select) {
-                    int index = Procura("numregisto", NumRegisto);
-                    if (index > 0) {
-                        SeleccionaLinha(index);
+            System.Data.SqlClient.SqlDataReader reader = null;
+            try {
+                reader = command.ExecuteReader();
+                // Only the first returned row is used. If no row is returned, the grid row is left as
+                // it was.
+                if (reader.Read()) {
+                    // Find searches by the primary key, which CriaColunaBase sets only for a column
+                    // named numregisto. The record must already be in the table, or row is null and
+                    // the update below throws.
+                    DataRow row = dt.Rows.Find(NumRegisto);
+                    UpdateSQLReaderToDataRow(reader, row);
+                    if (Select) {
+                        int index = Procura("numregisto", NumRegisto);
+                        if (index >= 0) {
+                            SeleccionaLinha(index);
+                        }
                     }
                 }
+            } finally {
+                if (reader != null) reader.Close();
+                connDB.Close();
             }
-            reader.Close();
-            connDB.Close();
         }
 
         public void UpdateRegistoSQLCE(int NumRegisto, string TabelaNumRegisto, bool Select) {
@@ -1240,19 +1252,23 @@ namespace WinJalridorLib {
                 sql = sql + " Order By " + OrderBy;
             }
             System.Data.SqlServerCe.SqlCeCommand command = new System.Data.SqlServerCe.SqlCeCommand(sql, connDBSQLCE);
-            System.Data.SqlServerCe.SqlCeDataReader reader = command.ExecuteReader();
-            if (reader.Read()) {
-                DataRow row = dt.Rows.Find(NumRegisto);
-                UpdateSQLCEReaderToDataRow(reader, row);
-                if (Select) {
-                    int index = Procura("numregisto", NumRegisto);
-                    if (index > 0) {
-                        SeleccionaLinha(index);
+            System.Data.SqlServerCe.SqlCeDataReader reader = null;
+            try {
+                reader = command.ExecuteReader();
+                if (reader.Read()) {
+                    DataRow row = dt.Rows.Find(NumRegisto);
+                    UpdateSQLCEReaderToDataRow(reader, row);
+                    if (Select) {
+                        int index = Procura("numregisto", NumRegisto);
+                        if (index >= 0) {
+                            SeleccionaLinha(index);
+                        }
                     }
                 }
+            } finally {
+                if (reader != null) reader.Close();
+                connDBSQLCE.Close();
             }
-            reader.Close();
-            connDBSQLCE.Close();
         }
 
         public void Ordena(string campos) {
