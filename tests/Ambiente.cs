@@ -133,7 +133,7 @@ namespace ActualizacoesClient.Tests
             }
         }
 
-        // A count from the local database; @valor takes valor.
+        // A count, or another number, from the local database; @valor takes valor.
         public static int Conta(string sql, string valor = null)
         {
             using (SqlCeConnection conn = new SqlCeConnection(MainMod.connLocal))

@@ -187,7 +187,8 @@ namespace ActualizacoesClient.Tests
             grid.CriaColuna("Nota", "Nota", typeof(string), 80, "l", "", "", false, "sem nota");
             grid.onCarregaRegistoSQL += (object sender, ref DataRow row, ref bool ignora) => ignora = ((string)row["FileName"]).Trim() == "app.exe";
 
-            grid.Carrega("Select NumRegisto, FileName, Data from Suporte where 1=1");
+            string sql = "Select NumRegisto, FileName, Data from Suporte where 1=1";
+            grid.Carrega(sql);
             Assert.Equal(1, grid.Rows.Count);
             Assert.Equal("sem nota", grid.LeConteudo(0, "Nota"));
             Assert.Equal("01-01-2026", grid.LeConteudo(0, "Data", false));
@@ -208,7 +209,6 @@ namespace ActualizacoesClient.Tests
 
             // A refresh of a record the grid doesn't hold, or a load that fails, leaves the
             // connection closed for the next load.
-            string sql = "Select NumRegisto, FileName, Data from Suporte where 1=1";
             Assert.ThrowsAny<Exception>(() => grid.UpdateRegisto(Ambiente.Conta("Select NumRegisto from Suporte where FileName=@valor", "app.exe"), false));
             grid.Carrega(sql);
             Assert.ThrowsAny<Exception>(() => grid.Carrega("Select NumRegisto from Nada where 1=1"));

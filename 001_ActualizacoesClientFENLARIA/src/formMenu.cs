@@ -411,7 +411,7 @@ namespace ActualizacoesClientFENLARIA
                         pp.WaitForExit();
                         MainMod.WriteLog(string.Format("end  {0} ", pp.StartInfo.FileName), "", false);
 
-                        MainMod.UpdateSuporteDB(string.Format("{0}\\{1}", MainMod.PathLocalFilesTemp, Path.GetFileName(filename)), Environment.MachineName);
+                        MainMod.UpdateSuporteDB(pp.StartInfo.FileName, Environment.MachineName);
 
                         pp = new Process();
                         pp.StartInfo.WorkingDirectory = pasta;
