@@ -28,7 +28,7 @@ namespace ActualizacoesClientFENLARIA
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(formMenu));
             this.notifyIcon1 = new System.Windows.Forms.NotifyIcon(this.components);
             this.contextMenuStrip1 = new System.Windows.Forms.ContextMenuStrip(this.components);
-            this.fecharToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
+            this.fecharServicoToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.menuStrip1 = new System.Windows.Forms.MenuStrip();
             this.configuraçõesToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.fecharToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -51,18 +51,18 @@ namespace ActualizacoesClientFENLARIA
             // contextMenuStrip1
             // 
             this.contextMenuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.fecharToolStripMenuItem1});
+            this.fecharServicoToolStripMenuItem});
             this.contextMenuStrip1.Name = "contextMenuStrip1";
             this.contextMenuStrip1.Size = new System.Drawing.Size(242, 48);
             this.contextMenuStrip1.Opening += new System.ComponentModel.CancelEventHandler(this.contextMenuStrip1_Opening);
             // 
-            // fecharToolStripMenuItem1
+            // fecharServicoToolStripMenuItem
             // 
-            this.fecharToolStripMenuItem1.Image = ((System.Drawing.Image)(resources.GetObject("fecharToolStripMenuItem1.Image")));
-            this.fecharToolStripMenuItem1.Name = "fecharToolStripMenuItem1";
-            this.fecharToolStripMenuItem1.Size = new System.Drawing.Size(241, 22);
-            this.fecharToolStripMenuItem1.Text = "Fechar Serviço de Actualizações";
-            this.fecharToolStripMenuItem1.Click += new System.EventHandler(this.fecharToolStripMenuItem1_Click);
+            this.fecharServicoToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("fecharServicoToolStripMenuItem.Image")));
+            this.fecharServicoToolStripMenuItem.Name = "fecharServicoToolStripMenuItem";
+            this.fecharServicoToolStripMenuItem.Size = new System.Drawing.Size(241, 22);
+            this.fecharServicoToolStripMenuItem.Text = "Fechar Serviço de Actualizações";
+            this.fecharServicoToolStripMenuItem.Click += new System.EventHandler(this.fecharServicoToolStripMenuItem_Click);
             // 
             // menuStrip1
             // 
@@ -149,7 +149,7 @@ namespace ActualizacoesClientFENLARIA
         private System.Windows.Forms.ToolStripMenuItem configuraçõesToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem fecharToolStripMenuItem;
         private System.Windows.Forms.ContextMenuStrip contextMenuStrip1;
-        private System.Windows.Forms.ToolStripMenuItem fecharToolStripMenuItem1;
+        private System.Windows.Forms.ToolStripMenuItem fecharServicoToolStripMenuItem;
         private System.Windows.Forms.StatusStrip statusStrip1;
         private System.Windows.Forms.ToolStripStatusLabel lblInfo;
         private System.Windows.Forms.Timer timerRefreshSocket;

@@ -52,7 +52,7 @@ namespace ActualizacoesClientFENLARIA
                 
                 this.Text = String.Format("Actualizações Ver.{0}", Application.ProductVersion);
                 notifyIcon1.Text = String.Format("JALRIDOR - Actualizações Ver.{0}", Application.ProductVersion);
-                fecharToolStripMenuItem1.Text = "Fechar Serviço de Actualizações";
+                fecharServicoToolStripMenuItem.Text = "Fechar Serviço de Actualizações";
                 
             }
 
@@ -63,7 +63,7 @@ namespace ActualizacoesClientFENLARIA
 
                 this.Text = String.Format("Updates Ver.{0}",Application.ProductVersion);
                 notifyIcon1.Text = String.Format("JALRIDOR - Updates Ver.{0}", Application.ProductVersion);
-                fecharToolStripMenuItem1.Text = "Close Update Service";
+                fecharServicoToolStripMenuItem.Text = "Close Update Service";
             }
 
         }
@@ -113,7 +113,7 @@ namespace ActualizacoesClientFENLARIA
             this.Activate();
         }
 
-        private void fecharToolStripMenuItem1_Click(object sender, EventArgs e)
+        private void fecharServicoToolStripMenuItem_Click(object sender, EventArgs e)
         {
             StopNetUse();
 
@@ -230,19 +230,18 @@ namespace ActualizacoesClientFENLARIA
         private void ipServer_OnDataIn(object sender, nsoftware.IPWorks.IpdaemonDataInEventArgs e)
         {
             int length = e.TextB.Length;
-            string sResp = System.Text.Encoding.Default.GetString(e.TextB, 0, length);
-            MainMod.WriteLog(string.Format("s_comando={0} ", sResp), "", false);
-            if (length > 0 && sResp.Length >= 7)
+            string sComando = System.Text.Encoding.Default.GetString(e.TextB, 0, length);
+            MainMod.WriteLog(string.Format("s_comando={0} ", sComando), "", false);
+            if (length > 0 && sComando.Length >= 7)
             {
                 #region GetFil
-                if (sResp.ToUpper().Substring(0,7) == "GETFIL:")
+                if (sComando.ToUpper().Substring(0,7) == "GETFIL:")
                 {
-                    string a = sResp.Substring(7);
-                    string[] stra = a.Split(';');
-                    string filename = stra[0];
-                    string appdir = stra[1];
+                    string[] campos = sComando.Substring(7).Split(';');
+                    string filename = campos[0];
+                    string appdir = campos[1];
                     string cmdline = "";
-                    if (stra.Length == 3) cmdline = stra[2];
+                    if (campos.Length == 3) cmdline = campos[2];
                     
                     string cmd_copia = "{0}*{1}*{2}*{3}*{4}*{5}*{6}";
                     string cmd_params = string.Format(cmd_copia, filename, appdir, MainMod.ipaddress, MainMod.port, MainMod.uid_share, MainMod.pwd_share, MainMod.domain_share);
@@ -282,11 +281,10 @@ namespace ActualizacoesClientFENLARIA
                 }
                 #endregion GetFil
                 #region GETSUP
-                if (sResp.ToUpper().Substring(0, 7) == "GETSUP:")
+                if (sComando.ToUpper().Substring(0, 7) == "GETSUP:")
                 {
-                    string a = sResp.Substring(7);
-                    string[] stra = a.Split(';');
-                    string file = string.Format(@"\\{0}\JALRIDOR_ActualizacoesServer\{1}",MainMod.ipaddress,  stra[0]);
+                    string[] campos = sComando.Substring(7).Split(';');
+                    string file = string.Format(@"\\{0}\JALRIDOR_ActualizacoesServer\{1}",MainMod.ipaddress,  campos[0]);
                     MainMod.WriteLog(string.Format("starting GETSUP {0} ", file), "", false);
                     FicheiroInformacao InfoSupFile = new FicheiroInformacao();
 
@@ -298,7 +296,7 @@ namespace ActualizacoesClientFENLARIA
                         string filever = String.Format("{0}.{1}.{2}", fvi.FileMajorPart, fvi.FileMinorPart, fvi.FilePrivatePart);
                         string filedate = fi.LastWriteTime.ToString("yyyy-MM-dd");
                         string filetime = fi.LastWriteTime.ToString("HH:mm:ss");
-                        if (MainMod.ExisteSuporte(stra[0], stra[1], filedate, filetime))
+                        if (MainMod.ExisteSuporte(campos[0], campos[1], filedate, filetime))
                         {
                             InfoSupFile.status = 1;
                             InfoSupFile.data = fi.LastWriteTime;
@@ -350,17 +348,16 @@ namespace ActualizacoesClientFENLARIA
                 }
                 #endregion GETSUP
                 #region GETFIS (Versao Actualizacoes 7.8.47)
-                if (sResp.ToUpper().Substring(0, 7) == "GETFIS:")
+                if (sComando.ToUpper().Substring(0, 7) == "GETFIS:")
                 {
-                    MainMod.WriteLog(string.Format("start GETFIS {0} ",""), "", false);
-                    string a = sResp.Substring(7);
-                    string[] stra = a.Split(';');
-                    string filename = stra[0];
-                    string origem = stra[1];
-                    string destino = stra[2];
-                    string pasta = stra[3];
+                    MainMod.WriteLog("start GETFIS  ", "", false);
+                    string[] campos = sComando.Substring(7).Split(';');
+                    string filename = campos[0];
+                    string origem = campos[1];
+                    string destino = campos[2];
+                    string pasta = campos[3];
               
-                    string cmdline = stra[4];
+                    string cmdline = campos[4];
                     
                     string cmd_copia = "{0}*{1}*{2}*{3}*{4}*{5}*{6}";
                     string cmd_params = string.Format(cmd_copia, filename, origem, MainMod.ipaddress, MainMod.port, MainMod.uid_share, MainMod.pwd_share, MainMod.domain_share);
@@ -430,16 +427,15 @@ namespace ActualizacoesClientFENLARIA
                 }
                 #endregion GetFis
                 #region GETFIA:
-                if (sResp.ToUpper().Substring(0, 7) == "GETFIA:")
+                if (sComando.ToUpper().Substring(0, 7) == "GETFIA:")
                 {
-                    MainMod.WriteLog(string.Format("start GETFIA {0} ", ""), "", false);
-                    string a = sResp.Substring(7);
-                    string[] stra = a.Split(';');
-                    string filename = stra[0];
-                    string origem = stra[1];
-                    string destino = stra[2];
-                    string pasta = stra[3];
-                    string cmdline = stra[4];
+                    MainMod.WriteLog("start GETFIA  ", "", false);
+                    string[] campos = sComando.Substring(7).Split(';');
+                    string filename = campos[0];
+                    string origem = campos[1];
+                    string destino = campos[2];
+                    string pasta = campos[3];
+                    string cmdline = campos[4];
                     m_file = Path.GetFileName(filename);
                     m_cmdline = cmdline;
                     
@@ -472,20 +468,19 @@ namespace ActualizacoesClientFENLARIA
                   
                     timerActualizaWActualizacoes.Start();
                 }
-           #endregion GetFis
+           #endregion GETFIA
                 #region GetVer
 
-                if (sResp.ToUpper().Substring(0, 7) == "GETVER:")
+                if (sComando.ToUpper().Substring(0, 7) == "GETVER:")
                 {
                     try
                     {
-                        string a = sResp.Substring(7);
-                        string[] stra = a.Split(';');
-                        string filename = System.IO.Path.GetFileNameWithoutExtension(stra[0]);
-                        string machinename = stra[1];
+                        string[] campos = sComando.Substring(7).Split(';');
+                        string filename = System.IO.Path.GetFileNameWithoutExtension(campos[0]);
+                        string machinename = campos[1];
                         FicheiroInformacao fileinformation = new FicheiroInformacao();
 
-                        DataTable myDt = new DataTable();
+                        DataTable myDt;
                         String path_listaver = string.Format(@"\\{0}\JALRIDOR_ActualizacoesServer\ListaVersoesJALRIDOR.xml", MainMod.ipaddress);
 
 
@@ -524,7 +519,7 @@ namespace ActualizacoesClientFENLARIA
                                 fileinformation.exceptionerror = "File not Found!";
                             }
                         }
-                        mySelect = myDt.Select(String.Format("filename='wsuporte.exe'"));
+                        mySelect = myDt.Select("filename='wsuporte.exe'");
 
                         if (mySelect.Length > 0)
                         {
@@ -538,7 +533,7 @@ namespace ActualizacoesClientFENLARIA
                                 fileinformation.suporte = 0;
                             }
                         }
-                        mySelect = myDt.Select(String.Format("filename='wactualizacoes.exe'"));
+                        mySelect = myDt.Select("filename='wactualizacoes.exe'");
 
                         if (mySelect.Length > 0)
                         {
@@ -591,7 +586,7 @@ namespace ActualizacoesClientFENLARIA
                         objmem.Close();
                         objmem.Dispose();
 
-                        MainMod.WriteLog(string.Format("ERRO GETVER ", ""), ex.Message, false);
+                        MainMod.WriteLog("ERRO GETVER ", ex.Message, false);
                     }
                 }
                 #endregion GetVer

@@ -34,7 +34,7 @@ namespace ActualizacoesClientFENLARIA
             this.label2 = new System.Windows.Forms.Label();
             this.butEliminaractualizacoes = new System.Windows.Forms.Button();
             this.butRefreshVersaoInstalada = new System.Windows.Forms.Button();
-            this.button1 = new System.Windows.Forms.Button();
+            this.butEliminarSuporte = new System.Windows.Forms.Button();
             this.gridActualizacoes = new WinJalridorLib.WinGrid();
             this.gridSuporte = new WinJalridorLib.WinGrid();
             this.SuspendLayout();
@@ -102,20 +102,20 @@ namespace ActualizacoesClientFENLARIA
             this.butRefreshVersaoInstalada.UseVisualStyleBackColor = false;
             this.butRefreshVersaoInstalada.Click += new System.EventHandler(this.butRefreshVersaoInstalada_Click);
             // 
-            // button1
+            // butEliminarSuporte
             // 
-            this.button1.BackColor = System.Drawing.SystemColors.Control;
-            this.button1.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            this.button1.Image = ((System.Drawing.Image)(resources.GetObject("button1.Image")));
-            this.button1.ImageAlign = System.Drawing.ContentAlignment.MiddleRight;
-            this.button1.Location = new System.Drawing.Point(8, 306);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(189, 23);
-            this.button1.TabIndex = 24;
-            this.button1.Text = "Delete selected record";
-            this.button1.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
-            this.button1.UseVisualStyleBackColor = false;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.butEliminarSuporte.BackColor = System.Drawing.SystemColors.Control;
+            this.butEliminarSuporte.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            this.butEliminarSuporte.Image = ((System.Drawing.Image)(resources.GetObject("butEliminarSuporte.Image")));
+            this.butEliminarSuporte.ImageAlign = System.Drawing.ContentAlignment.MiddleRight;
+            this.butEliminarSuporte.Location = new System.Drawing.Point(8, 306);
+            this.butEliminarSuporte.Name = "butEliminarSuporte";
+            this.butEliminarSuporte.Size = new System.Drawing.Size(189, 23);
+            this.butEliminarSuporte.TabIndex = 24;
+            this.butEliminarSuporte.Text = "Delete selected record";
+            this.butEliminarSuporte.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.butEliminarSuporte.UseVisualStyleBackColor = false;
+            this.butEliminarSuporte.Click += new System.EventHandler(this.button1_Click);
             // 
             // gridActualizacoes
             // 
@@ -155,7 +155,7 @@ namespace ActualizacoesClientFENLARIA
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(403, 365);
             this.ControlBox = false;
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.butEliminarSuporte);
             this.Controls.Add(this.butEliminaractualizacoes);
             this.Controls.Add(this.butRefreshVersaoInstalada);
             this.Controls.Add(this.label2);
@@ -185,6 +185,6 @@ namespace ActualizacoesClientFENLARIA
         private System.Windows.Forms.Label label2;
         private System.Windows.Forms.Button butEliminaractualizacoes;
         private System.Windows.Forms.Button butRefreshVersaoInstalada;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button butEliminarSuporte;
     }
 }

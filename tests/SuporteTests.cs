@@ -34,7 +34,7 @@ namespace ActualizacoesClient.Tests
 
                 suporte.SeleccionaLinha(1);
                 Func<string> pergunta = Ambiente.Responde("Não");
-                Ambiente.Carrega(f, "button1");
+                Ambiente.Carrega(f, "butEliminarSuporte");
                 Assert.Equal("Confirma a eliminação do registo?", pergunta());
                 Assert.Equal(2, Ambiente.Instalacoes("wsuporte.exe"));
 
@@ -43,7 +43,7 @@ namespace ActualizacoesClient.Tests
                 Assert.Equal("2026-01-01", suporte.LeConteudo(0, "Data", true));
 
                 Ambiente.Responde("Sim");
-                Ambiente.Carrega(f, "button1");
+                Ambiente.Carrega(f, "butEliminarSuporte");
                 Assert.Equal(1, Ambiente.Instalacoes("wsuporte.exe"));
                 Assert.Equal(1, suporte.Rows.Count);
                 Assert.Equal("2026-02-01", suporte.LeConteudo(0, "Data", true));
