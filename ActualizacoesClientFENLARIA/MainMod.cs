@@ -41,7 +41,7 @@ namespace ActualizacoesClientFENLARIA
         internal static string lingua = "PT";
 
         #region WriteLOG
-        internal static void WriteLog(string messa, string error, bool resetfile)
+        internal static void WriteLog(string mensagem, string error, bool resetfile)
         {
             // With logging off nothing is written, not even a requested reset.
             if (!activalog) return;
@@ -61,7 +61,7 @@ namespace ActualizacoesClientFENLARIA
             else
                 fs = new FileStream(path, FileMode.Append);
 
-            string s = string.Format("{0}\t{1}\t{2}\r\n", DateTime.Now, messa, @error);
+            string s = string.Format("{0}\t{1}\t{2}\r\n", DateTime.Now, mensagem, @error);
             // Encoding.Default is the system ANSI code page, not UTF-8.
             byte[] array = System.Text.Encoding.Default.GetBytes(s);
 
@@ -110,10 +110,10 @@ namespace ActualizacoesClientFENLARIA
         {
             try
             {
-                SqlCeConnection cUsers = new SqlCeConnection(get_connLocal());
-                cUsers.Open();
+                SqlCeConnection conn = new SqlCeConnection(get_connLocal());
+                conn.Open();
 
-                SqlCeCommand cmd = new SqlCeCommand("Select * from configura", cUsers);
+                SqlCeCommand cmd = new SqlCeCommand("Select * from configura", conn);
                 SqlCeDataReader dr = cmd.ExecuteReader();
 
                 // Only the first row is read. An empty table leaves every field at its default.
@@ -146,8 +146,8 @@ namespace ActualizacoesClientFENLARIA
                 dr.Close();
                 dr.Dispose();
                 cmd.Dispose();
-                cUsers.Close();
-                cUsers.Dispose();
+                conn.Close();
+                conn.Dispose();
             }
             catch (Exception ex)
             {
@@ -234,13 +234,13 @@ namespace ActualizacoesClientFENLARIA
         {
             bool retorno = false;
 
-            SqlCeConnection ccSISO = new SqlCeConnection(get_connLocal());
-            ccSISO.Open();
+            SqlCeConnection conn = new SqlCeConnection(get_connLocal());
+            conn.Open();
 
             // Sorting descending makes the first row the latest record for this file and machine,
             // so only one row is read.
             string sqlx = @"Select data,hora from suporte where filename=@filename and machinename=@machinename order by data desc, hora desc";
-            SqlCeCommand cmdx = new SqlCeCommand(sqlx, ccSISO);
+            SqlCeCommand cmdx = new SqlCeCommand(sqlx, conn);
 
             cmdx.Parameters.Add("@machinename", machinename);
             cmdx.Parameters.Add("@filename", filename);
@@ -272,8 +272,8 @@ namespace ActualizacoesClientFENLARIA
 
             drx.Close();
 
-            ccSISO.Close();
-            ccSISO.Dispose();
+            conn.Close();
+            conn.Dispose();
             return retorno;
         }
 
@@ -287,11 +287,11 @@ namespace ActualizacoesClientFENLARIA
             string data = f.LastWriteTime.ToString("yyyy-MM-dd");
             string hora = f.LastWriteTime.ToString("HH:mm:ss");
 
-            SqlCeConnection ccSISO = new SqlCeConnection(get_connLocal());
-            ccSISO.Open();
+            SqlCeConnection conn = new SqlCeConnection(get_connLocal());
+            conn.Open();
 
             string sqlx = @"Insert into suporte (machinename,filename,data,hora) values (@machinename,@filename,@data,@hora)";
-            SqlCeCommand cmdx = new SqlCeCommand(sqlx, ccSISO);
+            SqlCeCommand cmdx = new SqlCeCommand(sqlx, conn);
 
             cmdx.Parameters.Add("@machinename", machinename);
             // Only the bare file name is stored, so ExisteSuporte must be given the name without
@@ -303,8 +303,8 @@ namespace ActualizacoesClientFENLARIA
 
             cmdx.Dispose();
 
-            ccSISO.Close();
-            ccSISO.Dispose();
+            conn.Close();
+            conn.Dispose();
         }
 
 

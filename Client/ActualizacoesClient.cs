@@ -14,17 +14,17 @@ namespace Client
         {
             FicheiroInformacao f = new FicheiroInformacao();
 
-            IPAddress iPAddress;
+            IPAddress endereco;
             try
             {
-                iPAddress = IPAddress.Parse(ipaddress);
+                endereco = IPAddress.Parse(ipaddress);
             }
             catch (Exception)
             {
                 try
                 {
                     IPHostEntry iphe = Dns.GetHostEntry(ipaddress);
-                    iPAddress = iphe.AddressList[0];
+                    endereco = iphe.AddressList[0];
                 }
                 catch (Exception e)
                 {
@@ -34,24 +34,22 @@ namespace Client
                 }
             }
 
-            IPEndPoint iPEndPoint = new IPEndPoint(iPAddress, port);
-
-            Socket socket = new Socket(iPAddress.AddressFamily, SocketType.Stream, ProtocolType.IP);
+            Socket socket = new Socket(endereco.AddressFamily, SocketType.Stream, ProtocolType.IP);
             
             try
             {
-                socket.Connect(iPAddress, port);
+                socket.Connect(endereco, port);
                 if (socket.Connected)
                 {
                     byte[] buffer = Encoding.Default.GetBytes("GETINF:" + filename);
                     socket.Send(buffer);
-                    byte[] buffer2 = new byte[socket.ReceiveBufferSize];
-                    int receivedbytes = socket.Receive(buffer2);
+                    byte[] resposta = new byte[socket.ReceiveBufferSize];
+                    int receivedbytes = socket.Receive(resposta);
 
                     XmlSerializer ser = new XmlSerializer(typeof(FicheiroInformacao));
                     XmlDocument doc = new XmlDocument();
                     doc.XmlResolver = null;
-                    doc.LoadXml(Encoding.Default.GetString(buffer2, 0, receivedbytes));
+                    doc.LoadXml(Encoding.Default.GetString(resposta, 0, receivedbytes));
                     XmlNodeReader reader = new XmlNodeReader(doc.DocumentElement);
 
                     f = (FicheiroInformacao)ser.Deserialize(reader);
@@ -78,17 +76,17 @@ namespace Client
         {
             int status = 0;
 
-            IPAddress iPAddress;
+            IPAddress endereco;
             try
             {
-                iPAddress = IPAddress.Parse(ipaddress);
+                endereco = IPAddress.Parse(ipaddress);
             }
             catch (Exception)
             {
                 try
                 {
                     IPHostEntry iphe = Dns.GetHostEntry(ipaddress);
-                    iPAddress = iphe.AddressList[0];
+                    endereco = iphe.AddressList[0];
                 }
                 catch (Exception e)
                 {
@@ -98,12 +96,10 @@ namespace Client
                 }
             }
 
-            IPEndPoint iPEndPoint = new IPEndPoint(iPAddress, port);
-
-            Socket socket = new Socket(iPAddress.AddressFamily, SocketType.Stream, ProtocolType.IP);
+            Socket socket = new Socket(endereco.AddressFamily, SocketType.Stream, ProtocolType.IP);
             try
             {
-                socket.Connect(iPAddress, port);
+                socket.Connect(endereco, port);
                 if (socket.Connected)
                 {
                     string fullname = String.Format("{0}\\{1}", folder, filename);
@@ -124,10 +120,8 @@ namespace Client
                     int receivedbytes = 0;
                     byte[] received = new byte[socket.ReceiveBufferSize];
                     FileStream ficheiro = new FileStream(fullPath, FileMode.Create);
-                    int totalbytes = 0;
                     while ((receivedbytes = socket.Receive(received)) > 0)
                     {
-                        totalbytes += receivedbytes;
                         ficheiro.Write(received, 0, receivedbytes);
                     }
 

@@ -536,18 +536,18 @@ namespace WinJalridorLib {
         }
 
         public object[] RegistosSeleccionados() {
-            return RegistosSeleccionados0(0, "");
+            return RegistosSeleccionadosPorTipo(0, "");
         }
 
         public object[] RegistosSeleccionados(string Coluna) {
-            return RegistosSeleccionados0(1, Coluna);
+            return RegistosSeleccionadosPorTipo(1, Coluna);
         }
 
         /// <summary>
         /// With tipo 0, each entry is the selected row's index. With tipo 1, it is the value in
         /// Coluna. No selection gives an empty array.
         /// </summary>
-        private object[] RegistosSeleccionados0(int tipo, string Coluna) {
+        private object[] RegistosSeleccionadosPorTipo(int tipo, string Coluna) {
             Cursor.Current = Cursors.WaitCursor;
             int total = grid.Selected.Rows.Count;
             object[] registos = new object[total];
@@ -1446,8 +1446,8 @@ namespace WinJalridorLib {
             Funcoes.ByteArrayToImage((byte[])cell.Value);
             // prop is a percentage of the current size. A 22-pixel row with prop -50 shrinks by 11
             // to 11 pixels, and a 100-pixel column with prop 50 grows by 50 to 150.
-            decimal acrescimoAltura = (decimal)linha.Height * (prop / 100m);
-            decimal acrescimoLargura = (decimal)coluna.Width * (prop / 100m);
+            decimal acrescimoAltura = linha.Height * (prop / 100m);
+            decimal acrescimoLargura = coluna.Width * (prop / 100m);
             linha.Height = linha.Height + Convert.ToInt32(acrescimoAltura);
             coluna.Width = coluna.Width + Convert.ToInt32(acrescimoLargura);
             linha.PerformAutoSize();
