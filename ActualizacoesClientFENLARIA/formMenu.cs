@@ -210,7 +210,7 @@ namespace ActualizacoesClientFENLARIA
                 MainMod.WriteLog(string.Format("start  {0} ", pp.StartInfo.FileName), "",false);
                 if (pp.Start())
                 {
-                    MainMod.UpdateSuporteDB(string.Format("{0}\\{1}", MainMod.PathLocalFilesTemp, m_file), Environment.MachineName);
+                    MainMod.UpdateSuporteDB(pp.StartInfo.FileName, Environment.MachineName);
            
                     pp = new Process();
                     pp.StartInfo.FileName = string.Format("{0}\\{1}", Application.StartupPath, "ActualizacoesClientLaunch.exe");
